@@ -75,16 +75,18 @@ namespace System.IO.Ports
         /// <summary>
         /// Looks for unread text every few milliseconds, as the real port's event loop waits for
         /// the device, so a reply to a Write made in the handler is raised after the handler
-        /// returns. A thread that a reopening has replaced stops. The framework's event arguments
-        /// have no public constructor, and Communication does not read them.
+        /// returns. A thread that a reopening has replaced stops, and the lock keeps it from
+        /// raising beside its successor. The framework's event arguments have no public
+        /// constructor, and Communication does not read them.
         /// </summary>
         private void raiseEvents()
         {
             while (events == Thread.CurrentThread)
             {
                 Thread.Sleep(10);
-                if (DataReceived != null && unread.Length > 0)
-                    DataReceived(this, null);
+                lock (this)
+                    if (DataReceived != null && unread.Length > 0)
+                        DataReceived(this, null);
             }
         }
     }
