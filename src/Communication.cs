@@ -81,9 +81,12 @@ namespace WindowsFormsApplication1
 
         public void closePort()
         {
-            sport.Write("0");
+            // A closed port cannot be written to, so only an open link is told to quit.
             if (sport.IsOpen)
+            {
+                sport.Write("0");
                 sport.Close();
+            }
             initialized = false;
         }
 
@@ -120,7 +123,8 @@ namespace WindowsFormsApplication1
                 }
             }
 
-            // Data that arrives while no operation is set falls through here with no effect.
+            // Data that arrives while no operation is set falls through here with no effect. Each
+            // operation sets None once it completes, so later data does not complete it again.
             switch(currentOperation)
             {
 
@@ -130,6 +134,7 @@ namespace WindowsFormsApplication1
                     // the whole listing is in the buffer.
                     if (bufferString.Contains("0. Quit.\r\n"))
                     {
+                        currentOperation = OPERATIONS.None;
                         readConfigParser();
                         myform.Invoke(myform.fillup_form);
                         MessageBox.Show("Configuration Read Complete", "Success");
@@ -207,8 +212,9 @@ namespace WindowsFormsApplication1
                             if (bufferString.EndsWith("OK\r\n"))
                             {
                                 byte[] b = { 0x1b };
-                                MessageBox.Show("Configuration Complete", "Success");
+                                currentOperation = OPERATIONS.None;
                                 sport.Write(b, 0, 1);
+                                MessageBox.Show("Configuration Complete", "Success");
                                 myform.Invoke(myform.buttonStatus, (int)BUTTONS.Write);
                             }                         
                             break;
@@ -220,6 +226,7 @@ namespace WindowsFormsApplication1
                     bufferString += m;
                     if (bufferString.Contains("0. Quit.\r\n"))
                     {
+                        currentOperation = OPERATIONS.None;
                         MessageBox.Show("Tracking unit settings cleared", "Success");
                         myform.Invoke(myform.buttonStatus, (int)BUTTONS.Clear);
                     }                    

@@ -53,6 +53,8 @@ namespace System.IO.Ports
 
         public void Write(string text)
         {
+            if (!IsOpen)
+                throw new InvalidOperationException("The port is closed.");
             lock (unit)
                 unread += unit.receive(text);
         }

@@ -114,6 +114,8 @@ public class Form1Tests
     [Fact]
     public void disconnectThenConnectHandshakesAgain()
     {
+        // Closing a link that is not open only resets it.
+        new Communication().closePort();
         using (Form1 form = connected())
         {
             form.connect.PerformClick();
